@@ -95,6 +95,8 @@ namespace V8_Timeout
         {
             int retval = 0;
             Cursor = Cursors.WaitCursor;
+            V8_Timeout.Properties.Settings.Default.Serial = ((PortInfo)portCombo.SelectedItem).caption;
+            V8_Timeout.Properties.Settings.Default.Save();
 
             if (portCombo.SelectedIndex == 0)
             {
