@@ -25,7 +25,7 @@ namespace V8_Timeout
         /// </summary>
         public static PortInfo[] getPorts()
         {
-            List<PortInfo> usb_ports = new List<PortInfo>();
+            List<PortInfo> ports = new List<PortInfo>();
          
             // USB VID/PID for RT100-V8
             ManagementObjectCollection collection;
@@ -61,7 +61,7 @@ namespace V8_Timeout
                             pinfo.bus = Bus.USB;
                             m_ports[port_number] = pinfo;
                         }
-                        usb_ports.Add(pinfo);
+                        ports.Add(pinfo);
                     }
                     else
                     {
@@ -74,13 +74,13 @@ namespace V8_Timeout
                             pinfo.bus = Bus.Bluetooth;
                             m_ports[port_number] = pinfo;
                         }
-                        usb_ports.Add(pinfo);
+                        ports.Add(pinfo);
                     }
                 }
             }
             collection.Dispose();
 
-            return usb_ports.ToArray();
+            return ports.ToArray();
         }
 
         SerialPort m_port;
