@@ -93,7 +93,7 @@ namespace V8_Timeout
 
         private void button1_Click(object sender, EventArgs e)
         {
-            int retval = 0;
+            int retval = SUCCESS;
             Cursor = Cursors.WaitCursor;
             V8_Timeout.Properties.Settings.Default.Serial = ((PortInfo)portCombo.SelectedItem).caption;
             V8_Timeout.Properties.Settings.Default.Save();
@@ -153,7 +153,7 @@ namespace V8_Timeout
                     retval = send_write_on(p.name);
                     // Any result that proves a reader answered on this port stops the search and
                     // marks the port. Open and ping failures move on to the next port.
-                    if (retval == 0 || retval == ERROR_NO_TRANSPONDER_FOUND || retval == ERROR_BAD_APPLICATION || retval == FAILED_BUT_SILENT)
+                    if (retval == SUCCESS || retval == ERROR_NO_TRANSPONDER_FOUND || retval == ERROR_BAD_APPLICATION || retval == FAILED_BUT_SILENT)
                     {
                         p.wired = true;
                         break;
