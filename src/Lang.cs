@@ -190,7 +190,7 @@ namespace V8_Timeout
             for (int i = 0; i < Languages.Count; i++)
             {
                 // Slot 0 is the NAME entry, the language's own name.
-                result[i] = Languages[i][0];
+                result[i] = Languages[i][NAME];
             }
             return result;
         }
